@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BossHealer : MonoBehaviour {
+    public float amount = 1f;
+
+    public LineRenderer laser;
+}

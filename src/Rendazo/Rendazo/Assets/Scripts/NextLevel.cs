@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class NextLevel : MonoBehaviour
+{
+    public string level;
+    public float fadeTime;
+    public float fadeSmoothing;
+    public Color fade = Color.black;
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.tag == "Player")
+        {
+            StartCoroutine(GameManager.control.guiManager.FadeTo(fadeTime, fadeSmoothing, fade));
+            StartCoroutine(GameManager.control.GoToScene(level));
+        }
+    }
+}
