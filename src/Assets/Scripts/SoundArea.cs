@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class SoundArea : MonoBehaviour {
+    public int clipIndex;
+    public AudioMixerSnapshot snapshot;
+}
