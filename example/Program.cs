@@ -19,6 +19,7 @@ public static class Program
         Engine.Reset();
         Scenes.Register();
         SceneManager.LoadScene("MainMenu");
+        Engine.Frame();
         string line;
         while (!Engine.quit && (line = input.ReadLine()) != null) Execute(line.Trim());
     }

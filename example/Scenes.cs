@@ -263,7 +263,7 @@ public static class Scenes
 
         GameObject canvas = Obj("Canvas", 0, 0);
         GameObject healthPanel = Obj("Health Panel", 0, 0, canvas.transform), ammoPanel = Obj("Ammo Panel", 0, 0, canvas.transform),
-            keysPanel = Obj("Keys Panel", 0, 0, canvas.transform), itemPanel = Obj("Item Panel", 0, 0, canvas.transform), note = Obj("Note", 0, 0, canvas.transform);
+            keysPanel = Obj("Keys Panel", 0, 0, canvas.transform), itemPanel = Obj("Item Panel", 0, 0, canvas.transform), note = Obj("Note Panel", 0, 0, canvas.transform);
         GameObject pauseMenu = Obj("Pause Menu", 0, 0, canvas.transform);
         Add<Image>(Obj("Picture", 0, 0, note.transform));
         GameGuiManager gui = Add<GameGuiManager>(canvas, g =>
@@ -281,7 +281,7 @@ public static class Scenes
             GameObject answers = Obj("Answers", 0, 0, canvas.transform);
             g.answers = Enumerable.Range(1, 4).Select(i => Text("Answer " + i, answers.transform)).ToList();
             g.progressSlider = Add<Slider>(Obj("Loading Progress", 0, 0, canvas.transform));
-            g.dark = Add<Image>(Obj("Dark", 0, 0, canvas.transform));
+            g.dark = Add<Image>(Obj("Fade", 0, 0, canvas.transform));
             g.fadeFromStartTime = 1; g.fadeFromStartSmoothing = 0.1f;
         });
         note.SetActive(false);

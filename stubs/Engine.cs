@@ -194,7 +194,14 @@ namespace UnityEngine
             _ => true
         };
 
-        internal static bool Live(Component c) => !c.destroyed && !c.dying && !c.gameObject.dying && !c.gameObject.prefab && c.gameObject.activeInHierarchy;
+        internal static bool Live(Component c) => !c.destroyed && !Dying(c) && !c.gameObject.prefab && c.gameObject.activeInHierarchy;
+
+        internal static bool Dying(Component c)
+        {
+            if (c.dying) return true;
+            for (Transform t = c.transform; t is not null; t = t.parent) if (t.gameObject.dying) return true;
+            return false;
+        }
 
         static List<Component> Running() => objects.Where(o => !o.prefab && o.activeInHierarchy).SelectMany(o => o.components)
             .Where(c => Live(c) && c.awoken && (c is not Behaviour b || b.enabled)).OrderBy(c => c.id).ToList();
@@ -216,6 +223,7 @@ namespace UnityEngine
             }
             foreach (Component c in Running()) if (c.started && Live(c)) Send(c, "LateUpdate");
             Input.EndFrame();
+            Physics2D.Triggers();
             List<Object> dead = toDestroy.ToList();
             toDestroy.Clear();
             foreach (Object o in dead) DestroyNow(o);

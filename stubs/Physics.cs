@@ -85,7 +85,7 @@ namespace UnityEngine
 
         static List<Collider2D> Colliders(int mask = -1) => Engine.objects
             .Where(o => !o.prefab && o.activeInHierarchy && (mask & (1 << o.layer)) != 0)
-            .SelectMany(o => o.GetComponents<Collider2D>()).Where(c => c.enabled && !c.dying).ToList();
+            .SelectMany(o => o.GetComponents<Collider2D>()).Where(c => c.enabled && !Engine.Dying(c)).ToList();
 
         static bool Overlap((Vector2 min, Vector2 max) a, (Vector2 min, Vector2 max) b, float skin) =>
             a.min.x < b.max.x - skin && b.min.x < a.max.x - skin && a.min.y < b.max.y - skin && b.min.y < a.max.y - skin;
@@ -133,9 +133,14 @@ namespace UnityEngine
             }
             foreach (var key in contacts) if (!touching.Contains(key) && key.Item1.enabled && key.Item2.enabled && Overlap(key.Item1.Bounds(), key.Item2.Bounds(), -Skin)) touching.Add(key);
             contacts = touching;
+            Triggers();
+        }
 
+        // Trigger messages for pairs of colliders that start or stop overlapping (or are disabled or destroyed).
+        internal static void Triggers()
+        {
             var now = new HashSet<(Collider2D, Collider2D)>();
-            all = Colliders();
+            List<Collider2D> all = Colliders();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {

@@ -342,6 +342,7 @@ public class GameManager : MonoBehaviour
 
         //Save object data
         saveData.objects.Clear();
+        saveData.instantiatedObjects.Clear();
         for (int i = 0; i < objects.Count; i++)
         {
             if (objects[i] != null)
