@@ -78,7 +78,8 @@ public static class Program
     static void Tree(GameObject o, string indent)
     {
         if (!o.activeInHierarchy) return;
-        Console.WriteLine(indent + o.name + " " + (Vector2)o.transform.position);
+        string text = o.GetComponent<TMPro.TextMeshProUGUI>()?.text;
+        Console.WriteLine(indent + o.name + " " + (Vector2)o.transform.position + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
         for (int i = 0; i < o.transform.childCount; i++) Tree(o.transform.GetChild(i).gameObject, indent + "  ");
     }
 

@@ -179,7 +179,7 @@ public static class Scenes
 
         GameObject barrel = Prefab("Barrel", EnemyLayer, "Destroyable"), crateBox = Prefab("Wooden Box", EnemyLayer, "Destroyable"), healer = Prefab("Boss Healer", EnemyLayer, "BossHealer");
         Add<SpriteRenderer>(barrel, s => s.sprite = Art("Barrel")); Add<SpriteRenderer>(crateBox, s => s.sprite = Art("Box")); Add<SpriteRenderer>(healer, s => s.sprite = Art("Healer"));
-        Box(barrel, 1, 1.5f, true, 0.75f); Box(crateBox, 1, 1, true, 0.5f); Box(healer, 10, 6, true, 1);
+        Box(barrel, 1, 1.5f, true, 0.75f); Box(crateBox, 1, 1, true, 0.5f); Box(healer, 6, 6, true, 1);
         Destroyable explosive = Add<Destroyable>(barrel, d => { d.health = 20; d.explosive = true; d.id = 0; d.instantiatePrefab = explosion; d.layerMask = (1 << PlayerLayer) | (1 << EnemyLayer) | 1; });
         explosive.onDestroy.AddPersistentListener(explosive, "Explode");
         Add<Destroyable>(crateBox, d => { d.health = 30; d.id = 1; });
@@ -317,9 +317,9 @@ public static class Scenes
             p.laserPrefab = trajectory; p.shotLaserPrefab = shotLaser; p.hitPrefab = hitEffect; p.textPrefab = popup; p.enemyHitPrefab = enemyHit;
             p.guns = new List<Gun>
             {
-                new Gun { type = Gun.GunType.SemiAutomatic, damage = 10, headshotMultiplier = 3, spread = 1, spreadPerShot = 0.5f, delay = 0.25f, range = 40, bulletForce = 50, ammoPerClip = 8, reloadTime = 1, bulletPrefab = casing, clipPrefab = magazine },
-                new Gun { type = Gun.GunType.SemiAutomatic, damage = 25, headshotMultiplier = 4, spread = 0.5f, spreadPerShot = 1, delay = 0.6f, range = 60, bulletForce = 100, ammoPerClip = 6, reloadTime = 1.5f },
-                new Gun { type = Gun.GunType.Automatic, damage = 6, headshotMultiplier = 2, spread = 2, spreadPerShot = 0.5f, delay = 0.1f, range = 30, bulletForce = 20, ammoPerClip = 24, reloadTime = 1.2f },
+                new Gun { type = Gun.GunType.SemiAutomatic, damage = 10, headshotMultiplier = 3, spread = 1, spreadPerShot = 0.5f, delay = 0.25f, range = 40, bulletAmount = 1, bulletForce = 50, ammoPerClip = 8, reloadTime = 1, bulletPrefab = casing, clipPrefab = magazine },
+                new Gun { type = Gun.GunType.SemiAutomatic, damage = 25, headshotMultiplier = 4, spread = 0.5f, spreadPerShot = 1, delay = 0.6f, range = 60, bulletAmount = 1, bulletForce = 100, ammoPerClip = 6, reloadTime = 1.5f },
+                new Gun { type = Gun.GunType.Automatic, damage = 6, headshotMultiplier = 2, spread = 2, spreadPerShot = 0.5f, delay = 0.1f, range = 30, bulletAmount = 1, bulletForce = 20, ammoPerClip = 24, reloadTime = 1.2f },
                 new Gun { type = Gun.GunType.SemiAutomatic, damage = 8, headshotMultiplier = 2, spread = 6, spreadPerShot = 1, delay = 0.8f, range = 15, bulletAmount = 5, bulletForce = 80, ammoPerClip = 6, reloadTime = 2 },
             };
             foreach (Gun g in p.guns) { g.shotSound = Sound("Shot"); g.noAmmoSound = Sound("Click"); g.reloadSound = Sound("Reload"); }
@@ -391,7 +391,7 @@ public static class Scenes
         Place(enemies[0], 75, 0).transform.localScale = new Vector3(-1, 1, 1);
         Place(enemies[0], 79, 0).transform.localScale = new Vector3(-1, 1, 1);
         Place(bosses[0], 100, 0).transform.localScale = new Vector3(-1, 1, 1);
-        Place(destroyables[2], 104, 0);
+        Place(destroyables[2], 103, 0);
 
         GameObject old = Obj("Old Boss", 125, 4, null, EnemyLayer);
         Add<SpriteRenderer>(old, s => s.sprite = Art("Old Boss"));

@@ -48,6 +48,7 @@ public class Door : MonoBehaviour
         {
             if (!locked || (GameManager.control.keys > 0 && !special) || (GameManager.control.specialKeys > 0 && special))
             {
+                open = true;
                 if (locked)
                 {
                     if (special)
@@ -73,7 +74,6 @@ public class Door : MonoBehaviour
                 dark.SetActive(false);
                 GetComponent<SpriteRenderer>().sortingLayerName = "Background";
                 GetComponent<SpriteRenderer>().sprite = sprites[2];
-                open = true;
             }
             else
             {
