@@ -388,8 +388,8 @@ public static class Scenes
         Door("Locked Door", 58, true, false, false, true);
         Door("Special Door", 61, true, true, false, true);
 
-        Place(enemies[0], 75, 0).transform.localScale = new Vector3(-1, 1, 1);
-        Place(enemies[0], 79, 0).transform.localScale = new Vector3(-1, 1, 1);
+        Place(enemies[0], 72, 0).transform.localScale = new Vector3(-1, 1, 1);
+        Place(enemies[0], 76, 0).transform.localScale = new Vector3(-1, 1, 1);
         Place(bosses[0], 100, 0).transform.localScale = new Vector3(-1, 1, 1);
         Place(destroyables[2], 103, 0);
 

@@ -41,6 +41,13 @@ public abstract class GameTest : IDisposable
         Do("wait 0.1");
     }
 
+    // The mouse command that points at a world position (the camera follows the player).
+    protected static string MouseAt(float x, float y)
+    {
+        Vector3 cam = Find("Main Camera").transform.position;
+        return $"mouse {((x - cam.x) / (8 * 16f / 9) + 1) / 2 * 1920} {((y - cam.y) / 8 + 1) / 2 * 1080}";
+    }
+
     public void Dispose()
     {
         Engine.Reset();

@@ -10,13 +10,6 @@ public class PlayerTests : GameTest
     static AudioSource Source(int i) => Find("Player").GetComponents<AudioSource>()[i];
     static float X => Find("Player").transform.position.x;
 
-    // The mouse command that points at a world position (the camera follows the player).
-    static string MouseAt(float x, float y)
-    {
-        Vector3 cam = Find("Main Camera").transform.position;
-        return $"mouse {((x - cam.x) / (8 * 16f / 9) + 1) / 2 * 1920} {((y - cam.y) / 8 + 1) / 2 * 1080}";
-    }
-
     static void PickUpEverything()
     {
         Run("click New\nwait 0.5\naxis Horizontal 1\nwait 0.35\naxis Horizontal 0\npress Use");
@@ -87,8 +80,8 @@ public class PlayerTests : GameTest
     [Fact]
     public void ShotsTakeARoundAndDamageEnemiesHeadsAndBosses()
     {
-        Armed(0, 70);
-        Do(MouseAt(75, 1.5f) + "\nhold Aim\nwait 0.3\npress Fire1\nwait 0.3");
+        Armed(0, 67);
+        Do(MouseAt(72, 1.5f) + "\nhold Aim\nwait 0.3\npress Fire1\nwait 0.3");
         Enemy enemy = Get<Enemy>("Enemy");
         Assert.Equal((40, 7), (enemy.health, Game.ammoInClip));
         Assert.NotNull(Find("Blood(Clone)"));
@@ -148,7 +141,7 @@ public class PlayerTests : GameTest
         Do("press 4\nwait 0.6\npress Fire1\nwait 0.1");
         Assert.Equal("Bat Hit", Source(2).clip.name);
         Assert.Null(Find("Wooden Box"));
-        StandAt(73.5f);
+        StandAt(70.5f);
         Do("press 4\nwait 0.6\npress Fire1");
         Assert.InRange(Get<Enemy>("Enemy").health, 1, 49);
     }

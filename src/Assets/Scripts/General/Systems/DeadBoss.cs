@@ -46,12 +46,14 @@ public class DeadBoss : MonoBehaviour
             anim.SetTrigger("Die");
             transform.parent.GetComponent<Animator>().SetTrigger("Die");
             dialog.StopDialog();
+            dialog.dialog = dialog.currentDialog;
             dialog.currentDialog.branches.Clear();
             dialog.currentDialog.dialog.Clear();
 
             dialog.currentDialog.dialog.Add(dieDialog);
             dialog.dialogNum = 0;
 
+            yield return null;
             dialog.StartDialog();
 
             GameManager.control.bossesKilled++;
