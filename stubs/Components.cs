@@ -17,6 +17,8 @@ namespace UnityEngine
         public Shader(string name) { this.name = name; known.Add(this); }
         public static Shader Find(string name) => known.FirstOrDefault(s => s.name == name);
 
+        internal static string PropertyName(int id) => properties[id];
+
         public static int PropertyToID(string name)
         {
             if (!properties.Contains(name)) properties.Add(name);
@@ -47,8 +49,8 @@ namespace UnityEngine
         public void SetTextureScale(string name, Vector2 value) => scales[name] = value;
         public Vector2 GetTextureScale(string name) => scales.TryGetValue(name, out Vector2 v) ? v : new Vector2(1, 1);
 
-        public override string ToString() => name + string.Concat(offsets.Select(o => $" offset{o.Key}={o.Value}"))
-            + string.Concat(scales.Select(s => $" scale{s.Key}={s.Value}")) + string.Concat(floats.Select(f => $" float{f.Key}={f.Value:0.###}"));
+        public override string ToString() => name + string.Concat(offsets.Select(o => $" {o.Key} offset={o.Value}"))
+            + string.Concat(scales.Select(s => $" {s.Key} scale={s.Value}")) + string.Concat(floats.Select(f => $" {Shader.PropertyName(f.Key)}={f.Value:0.###}"));
     }
 
     public class Renderer : Behaviour
