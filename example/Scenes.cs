@@ -111,6 +111,7 @@ public static class Scenes
         Add<SpriteRenderer>(enemyBullet, s => s.sprite = Art("Bullet"));
         Add<EnemyBullet>(enemyBullet, b => { b.speed = 15; b.layerMask = (1 << PlayerLayer) | (1 << Ground); });
         Add<Rigidbody2D>(enemyBullet, r => r.gravityScale = 0);
+        Add<Animator>(enemyBullet);
         Box(enemyBullet, 0.3f, 0.3f, true);
         Engine.Prefab(enemyBullet);
 

@@ -93,6 +93,25 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void ShotsDamageDestroyablesStopEnemyBulletsAndAlertEnemiesAround()
+    {
+        Armed(0, 50.5f);
+        Do(MouseAt(53, 0.75f) + "\nhold Aim\nwait 0.3\npress Fire1\nwait 0.3");
+        Assert.Equal(8, Get<Destroyable>("Barrel").health);
+        Find("Player").transform.position = new Vector3(30, 0);
+        GameObject bullet = Object.Instantiate(Get<Enemy>("Enemy").bulletPrefab, new Vector3(34, 1.5f), Quaternion.identity);
+        Do("wait 0.1");
+        Do(MouseAt(34, 1.5f) + "\nwait 0.3\npress Fire1");
+        Assert.True(bullet.GetComponent<Animator>().GetBool("Die"));
+        Find("Player").transform.position = new Vector3(55, 0);
+        Do("wait 0.5");
+        Do(MouseAt(60, 1.5f) + "\nwait 0.3");
+        Assert.Equal(0, Get<Enemy>("Enemy").cooldown);
+        Do("press Fire1");
+        Assert.InRange(Get<Enemy>("Enemy").cooldown, 590, 600);
+    }
+
+    [Fact]
     public void SemiAutomaticFiresOnceAPressAutomaticWhileHeldAndAnEmptyClipClicks()
     {
         Armed(0, 30);
@@ -144,6 +163,20 @@ public class PlayerTests : GameTest
         StandAt(70.5f);
         Do("press 4\nwait 0.6\npress Fire1");
         Assert.InRange(Get<Enemy>("Enemy").health, 1, 49);
+    }
+
+    [Fact]
+    public void TheBatFinishesADeadBossAndBatsAnEnemyBulletAway()
+    {
+        StandAt(30);
+        Game.hasBat = true;
+        GameObject bullet = Object.Instantiate(Get<Enemy>("Enemy").bulletPrefab, new Vector3(31, 1), Quaternion.identity);
+        Do("press 4\nwait 0.6\npress Fire1\nwait 0.1");
+        Assert.True(bullet.GetComponent<Animator>().GetBool("Die"));
+        Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.y > 10);
+        Object.Instantiate(Get<Boss>("Boss").deadBossPrefab, new Vector3(31.5f, 0), Quaternion.identity);
+        Do("wait 0.6\npress Fire1\nwait 0.1");
+        Assert.True(Game.bossesKilled > 0);
     }
 
     [Fact]
