@@ -138,12 +138,10 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { values[name] = true; Play(name); }
-        public void ResetTrigger(string name) => values[name] = false;
         public void SetFloat(string name, float value) => values[name] = value;
         public void SetInteger(string name, int value) => values[name] = value;
         public bool GetBool(string name) => values.TryGetValue(name, out object v) && v is bool b && b;
         public float GetFloat(string name) => values.TryGetValue(name, out object v) && v is float f ? f : 0;
-        public int GetInteger(string name) => values.TryGetValue(name, out object v) && v is int i ? i : 0;
 
         void Play(string parameter)
         {
@@ -166,7 +164,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         public static Camera main => Engine.objects.Where(o => !o.prefab && o.activeInHierarchy && o.tag == "MainCamera")

@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static void Reset() { time = deltaTime = unscaledTime = 0; timeScale = 1; frameCount = 0; }
     }
 
-    public enum KeyCode { None, UpArrow, DownArrow, LeftArrow, RightArrow, Space, Escape }
+    public enum KeyCode { None, UpArrow, DownArrow }
 
     // The host sets the input from typed commands: Press (down for one frame), Hold, Release, SetAxis.
     public static class Input
@@ -37,10 +37,8 @@ namespace UnityEngine
 
         public static bool GetButton(string name) => held.Contains(name);
         public static bool GetButtonDown(string name) => down.Contains(name);
-        public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKey(KeyCode key) => held.Contains(key.ToString());
         public static bool GetKeyDown(string name) => down.Contains(name);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key.ToString());
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
 
         public static void Press(string name) { Hold(name); pressed.Add(name); }

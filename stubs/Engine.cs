@@ -230,14 +230,14 @@ namespace UnityEngine
         }
 
         // Sends a message to every live script of every object (OnLevelWasLoaded, OnApplicationQuit).
-        public static void SendAll(string message, params object[] args)
+        internal static void SendAll(string message, params object[] args)
         {
             foreach (GameObject o in objects.ToList())
                 if (!o.prefab && o.activeInHierarchy) foreach (Component c in o.components.ToList()) if (!c.destroyed) Send(c, message, args);
         }
 
         // Calls a method of a script by name, as Unity's messages, animation events and UnityEvents do.
-        public static object Send(Object target, string message, params object[] args)
+        internal static object Send(Object target, string message, params object[] args)
         {
             MethodInfo m = Method(target.GetType(), message);
             if (m == null) return null;

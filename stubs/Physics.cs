@@ -42,7 +42,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float mass = 1, gravityScale = 1, drag;
-        public bool isKinematic;
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         internal Vector2 force;
@@ -63,14 +62,12 @@ namespace UnityEngine
         public Vector2 point, normal;
         public float distance;
         public Transform transform => collider?.transform;
-        public Rigidbody2D rigidbody => collider?.attachedRigidbody;
     }
 
     public class Collision2D
     {
-        public Collider2D collider, otherCollider;
+        public Collider2D collider;
         public Vector2 relativeVelocity;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics2D
@@ -97,7 +94,7 @@ namespace UnityEngine
             var touching = new HashSet<(Collider2D, Collider2D)>();
             foreach (Rigidbody2D rb in Engine.objects.Where(o => !o.prefab && o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody2D>()).ToList())
             {
-                if (rb.isKinematic || dt <= 0) continue;
+                if (dt <= 0) continue;
                 Vector2 v = rb.velocity + (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
                 rb.force = Vector2.zero;
                 v = v / (1 + rb.drag * dt);
@@ -123,8 +120,8 @@ namespace UnityEngine
                             var key = (mine, other);
                             if (touching.Add(key) && !contacts.Contains(key))
                             {
-                                Message(mine, "OnCollisionEnter2D", new Collision2D { collider = other, otherCollider = mine, relativeVelocity = -v });
-                                Message(other, "OnCollisionEnter2D", new Collision2D { collider = mine, otherCollider = other, relativeVelocity = v });
+                                Message(mine, "OnCollisionEnter2D", new Collision2D { collider = other, relativeVelocity = -v });
+                                Message(other, "OnCollisionEnter2D", new Collision2D { collider = mine, relativeVelocity = v });
                             }
                             if (axis == 0) v.x = 0; else v.y = 0;
                         }
@@ -226,13 +223,13 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float maxAngularVelocity = 7, mass = 1;
+        public float maxAngularVelocity = 7;
         public Vector3 angularVelocity { get; set; }
 
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             Vector3 t = transform.rotation * torque;
-            float scale = mode switch { ForceMode.Force => Time.deltaTime / mass, ForceMode.Acceleration => Time.deltaTime, ForceMode.Impulse => 1 / mass, _ => 1 };
+            float scale = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1;
             Vector3 w = angularVelocity + t * scale;
             angularVelocity = w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w;
         }

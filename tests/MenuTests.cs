@@ -94,6 +94,7 @@ public class MenuTests : GameTest
         Assert.Equal((1f, true), (Time.timeScale, Find("Health Panel").activeSelf));
         Do("press Cancel\nclick MainMenu\nwait 0.5");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.True(Get<Animator>("Main Camera").GetBool("Skip"));
     }
 
     [Fact]

@@ -18,7 +18,6 @@ public class CharacterController2D : MonoBehaviour {
     private void Update() {
         float move = Input.GetAxis("Horizontal");
         crawling = Input.GetButton("Crouch");
-        anim.SetBool("Crawling", crawling);
 
         rb.velocity = new Vector2(move * (crawling ? crawlSpeed : speed), rb.velocity.y);
 
