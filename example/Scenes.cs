@@ -375,7 +375,7 @@ public static class Scenes
         Add<Note>(note, n => { n.title = "Day 12"; n.body = "The doors ahead are locked.\nThe keys are on the way."; n.sprites = Arts("Note", "Idle", "Glow"); });
 
         BlastDoor blast = Add<BlastDoor>(Obj("Blast Door", 33, 6, objectRoot.transform, Ground), b => { b.retractedLength = 1; b.extendedLength = 8; b.mask = 1 << Ground; });
-        Add<SpriteRenderer>(blast.gameObject); Add<AudioSource>(blast.gameObject);
+        Add<SpriteRenderer>(blast.gameObject, s => s.size = new Vector2(1, 6)); Add<AudioSource>(blast.gameObject, a => a.clip = Sound("Blast Door"));
         GameObject lever = Obj("Lever", 31, 0, null, IgnoreRaycast);
         Add<SpriteRenderer>(lever); Box(lever, 1, 1, true, 0.5f);
         Add<Interactable>(lever, i => { i.sprites = Arts("Lever", "Up", "Glow", "Down"); i.sound = 3; i.onInteract.AddPersistentListener(blast, "Interact"); });

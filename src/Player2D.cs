@@ -512,7 +512,6 @@ public class Player2D : MonoBehaviour {
                 } else if (hit.collider.GetComponent<Boss>() != null) {
                     hit.collider.GetComponent<Boss>().Damage(2);
                 } else if (hit.collider.GetComponent<DeadBoss>() != null) {
-                    GameManager.control.bossesKilled += 1;
                     StartCoroutine(hit.collider.GetComponent<DeadBoss>().Die(true));
                 } else if (hit.collider.GetComponent<EnemyBullet>()) {
                     hit.collider.GetComponent<EnemyBullet>().rb.velocity = transform.rotation * Vector2.up * hit.collider.GetComponent<EnemyBullet>().speed;

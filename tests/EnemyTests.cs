@@ -33,9 +33,10 @@ public class EnemyTests : GameTest
     [Fact]
     public void AnEnemyBulletThatReachesThePlayerDamagesIt()
     {
-        StandAt(66);
-        string output = Do("wait 6");
+        StandAt(62);
+        string output = Do("wait 3.5");
         Assert.Contains("Enemy Attack", output);
+        Assert.DoesNotContain("Somthing has hit the player!", output);
         Assert.True(Game.health < 100);
     }
 
@@ -155,11 +156,11 @@ public class EnemyTests : GameTest
     public void FinishingTheDeadBossSaysItsLastLineAndCountsABossKilled()
     {
         KillTheBoss();
-        Do("wait 4.5\npress 2\nwait 0.1");
-        Assert.Equal(-1, Game.reputation);
-        Do("wait 2.5");
+        Do("wait 4.5\npress 2\nwait 2.6");
         Assert.Equal(("You... will regret... this.", 1), (Bubble, Game.bossesKilled));
         Assert.Contains("Started save from dying boss", Do("wait 6"));
+        Assert.Equal(-1, Game.reputation);
+        Assert.Equal(-1, JsonUtility.FromJson<SaveData>(System.IO.File.ReadAllText(System.IO.Path.Combine(data, "Save.ken"))).player.reputation);
         Assert.Null(Find("Dying Boss"));
     }
 
@@ -175,6 +176,8 @@ public class EnemyTests : GameTest
         Assert.Equal(0, Game.bossesKilled);
         Do("wait 4\npress Fire1\nwait 0.1");
         Assert.Equal(("You... will regret... this.", 1), (Bubble, Game.bossesKilled));
+        Do("wait 0.5\npress Fire1\nwait 0.1");
+        Assert.Equal(1, Game.bossesKilled);
     }
 
     [Fact]

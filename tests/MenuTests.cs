@@ -20,6 +20,9 @@ public class MenuTests : GameTest
         Assert.True(Find("Fade").activeSelf);
         Do("wait 2");
         Assert.False(Find("Fade").activeSelf);
+        (Game.reputation, Game.ammoInClip) = (2, 8);
+        Do("press Cancel\nclick MainMenu\nwait 0.5\nclick New\nwait 0.5");
+        Assert.Equal((0, 0), (Game.reputation, Game.ammoInClip));
     }
 
     [Fact]
@@ -46,7 +49,7 @@ public class MenuTests : GameTest
         Assert.Equal(("LEVEL 1", 60), (SceneManager.GetActiveScene().name, Game.health));
         Assert.Equal(31, Find("Player").transform.position.x, 1);
         Assert.True(Get<BlastDoor>("Blast Door").open);
-        Assert.Equal(8, Get<SpriteRenderer>("Blast Door").size.y);
+        Assert.Equal(1, Get<SpriteRenderer>("Blast Door").size.y);
         Assert.Contains(Scenes.Live(), o => o.GetComponent<Enemy>()?.health == 7);
         Assert.Null(Find("Key"));
     }
@@ -108,14 +111,15 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void WalkingIntoTheNextLevelAreaLoadsLevelTwo()
+    public void WalkingIntoTheNextLevelAreaLoadsLevelTwoAtItsStart()
     {
         StandAt(156);
-        Do("axis Horizontal 1\nwait 0.3");
+        Do("press Cancel\nclick Save\npress Cancel\nclick MainMenu\nwait 0.5\nclick Load\nwait 0.5\naxis Horizontal 1\nwait 0.3");
         Assert.Equal(Color.black.r, Get<Image>("Fade").color.r);
         Assert.True(Find("Fade").activeSelf);
-        Do("wait 0.5");
+        Do("wait 0.5\naxis Horizontal 0\nwait 0.5");
         Assert.Equal("LEVEL 2", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, Find("Player").transform.position.y, 2);
     }
 
     [Fact]

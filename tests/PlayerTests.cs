@@ -176,7 +176,7 @@ public class PlayerTests : GameTest
         Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.y > 10);
         Object.Instantiate(Get<Boss>("Boss").deadBossPrefab, new Vector3(31.5f, 0), Quaternion.identity);
         Do("wait 0.6\npress Fire1\nwait 0.1");
-        Assert.True(Game.bossesKilled > 0);
+        Assert.Equal(1, Game.bossesKilled);
     }
 
     [Fact]
@@ -218,13 +218,18 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void UsingTheLeverWorksTheBlastDoorDownToTheFloorAndSaves()
+    public void UsingTheLeverRetractsTheBlastDoorAndAgainExtendsItToTheFloorAndSaves()
     {
         StandAt(31);
         string output = Do("press Use\nwait 0.1");
-        Assert.Equal(("Lever Down", 6f, true), (Get<SpriteRenderer>("Lever").sprite.name, Get<SpriteRenderer>("Blast Door").size.y, Get<BlastDoor>("Blast Door").open));
+        Assert.Equal(("Lever Down", 1f, true), (Get<SpriteRenderer>("Lever").sprite.name, Get<SpriteRenderer>("Blast Door").size.y, Get<BlastDoor>("Blast Door").open));
         Assert.Equal("Lever", Source(2).clip.name);
         Assert.Contains("Finished Saving Data", output);
+        StandAt(26);
+        StandAt(31);
+        Do("wait 0.4\npress Use\nwait 0.1");
+        Assert.Equal((6f, false), (Get<SpriteRenderer>("Blast Door").size.y, Get<BlastDoor>("Blast Door").open));
+        Assert.False(JsonUtility.FromJson<SaveData>(File.ReadAllText(Path.Combine(data, "Save.ken"))).blastDoors[0].open);
     }
 
     [Fact]

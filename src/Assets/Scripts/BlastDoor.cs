@@ -36,7 +36,7 @@ public class BlastDoor : MonoBehaviour {
 
         size.y = !open ? retractedLength : extendedLength;
 
-        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, extendedLength, mask);
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, size.y, mask);
 
         if (hit.collider != null) {
             size.y = transform.position.y - hit.point.y;

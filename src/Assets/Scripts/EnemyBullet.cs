@@ -16,7 +16,7 @@ public class EnemyBullet : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		RaycastHit2D hit = Physics2D.Raycast(transform.position, transform.rotation * Vector2.up, 0.5f, layerMask);
+		RaycastHit2D hit = Physics2D.Raycast(transform.position, transform.rotation * Vector2.right, 0.5f, layerMask);
 		if (hit.collider != null)
 		{
 			if (hit.collider.tag == "Player")
@@ -38,7 +38,7 @@ public class EnemyBullet : MonoBehaviour
 			}
 			
         }
-		Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.up * 0.5f);
+		Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.right * 0.5f);
 	}
 
 	public void Die()

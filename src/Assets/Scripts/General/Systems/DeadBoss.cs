@@ -41,6 +41,11 @@ public class DeadBoss : MonoBehaviour
 
     public IEnumerator Die(bool murder = true)
     {
+        foreach (Collider2D col in GetComponents<Collider2D>())
+        {
+            col.enabled = false;
+        }
+
         if (murder)
         {
             anim.SetTrigger("Die");
@@ -49,6 +54,7 @@ public class DeadBoss : MonoBehaviour
             dialog.dialog = dialog.currentDialog;
             dialog.currentDialog.branches.Clear();
             dialog.currentDialog.dialog.Clear();
+            dialog.currentDialog.rep = 0;
 
             dialog.currentDialog.dialog.Add(dieDialog);
             dialog.dialogNum = 0;

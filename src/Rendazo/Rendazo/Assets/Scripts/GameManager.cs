@@ -244,10 +244,12 @@ public class GameManager : MonoBehaviour
         skipMenuAnimation = true;
         loading = false;
         bossesKilled = 0;
+        reputation = 0;
         health = 100;
         keys = 0;
         specialKeys = 0;
         ammo = 0;
+        ammoInClip = 0;
         healAmmo = 0;
         hasCandle = false;
         gun = -1;

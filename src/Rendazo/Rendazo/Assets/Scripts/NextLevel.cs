@@ -12,6 +12,7 @@ public class NextLevel : MonoBehaviour
         if (collision.tag == "Player")
         {
             StartCoroutine(GameManager.control.guiManager.FadeTo(fadeTime, fadeSmoothing, fade));
+            GameManager.control.playerPos = new Vector3(0, 0, 0);
             StartCoroutine(GameManager.control.GoToScene(level));
         }
     }

@@ -91,7 +91,7 @@ public class ObjectLoader : MonoBehaviour
             if (objectObject.GetComponent<BlastDoor>().open)
             {
                 Vector2 newScale = objectObject.GetComponent<SpriteRenderer>().size;
-                newScale.y = !objectObject.GetComponent<BlastDoor>().open ? objectObject.GetComponent<BlastDoor>().retractedLength : objectObject.GetComponent<BlastDoor>().extendedLength;
+                newScale.y = objectObject.GetComponent<BlastDoor>().open ? objectObject.GetComponent<BlastDoor>().retractedLength : objectObject.GetComponent<BlastDoor>().extendedLength;
                 objectObject.GetComponent<SpriteRenderer>().size = newScale;
             }
 
