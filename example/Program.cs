@@ -22,6 +22,8 @@ public static class Program
         Engine.Frame();
         string line;
         while (!Engine.quit && (line = input.ReadLine()) != null) Execute(line.Trim());
+        // The window closes: Unity sends OnApplicationQuit.
+        if (!Engine.quit) Engine.SendAll("OnApplicationQuit");
     }
 
     public static void Execute(string line)
@@ -35,7 +37,8 @@ public static class Program
             case "click":
                 string value = words.Length > 2 ? words[^1] : null;
                 string button = value != null && Scenes.clicks.ContainsKey(words[1]) ? words[1] : name;
-                if (Scenes.clicks.TryGetValue(button, out var click) && click.owner.activeInHierarchy) click.act(value);
+                if (Scenes.clicks.TryGetValue(button, out var click) && click.owner.activeInHierarchy)
+                    try { click.act(value); } catch (Exception e) { Engine.Report(e); }
                 else Console.WriteLine("No button '" + button + "' here");
                 break;
             case "press": Input.Press(name); Engine.Frame(); break;

@@ -18,6 +18,7 @@ public static class Scenes
     public static readonly Dictionary<string, (GameObject owner, Action<string> act)> clicks = new Dictionary<string, (GameObject, Action<string>)>();
     static PostProcessingProfile profile;
     static AudioMixer mixer;
+    static PhysicsMaterial2D character;
     static GameObject health, popup, trajectory, shotLaser, hitEffect, enemyHit, explosion, summon, beam, casing, magazine, enemyBullet, speechBubble, deadBoss;
     static List<GameObject> items, enemies, bosses, destroyables, throwables, objects, pieces;
 
@@ -89,6 +90,7 @@ public static class Scenes
     {
         profile = new PostProcessingProfile { name = "PostProcessing Profile" };
         mixer = new AudioMixer { name = "Mixer" };
+        character = new PhysicsMaterial2D { name = "Character", friction = 0 };
         mixer.currentSnapshot = new AudioMixerSnapshot { name = "Outside", audioMixer = mixer };
         health = Effect("Health Bar");
         popup = Prefab("Popup"); Text("Text", popup.transform); Engine.Prefab(popup);
@@ -111,7 +113,7 @@ public static class Scenes
         Add<SpriteRenderer>(enemyBullet, s => s.sprite = Art("Bullet"));
         Add<EnemyBullet>(enemyBullet, b => { b.speed = 15; b.layerMask = (1 << PlayerLayer) | (1 << Ground); });
         Add<Rigidbody2D>(enemyBullet, r => r.gravityScale = 0);
-        Add<Animator>(enemyBullet);
+        Add<Animator>(enemyBullet).BindDeactivate("Die");
         Box(enemyBullet, 0.3f, 0.3f, true);
         Engine.Prefab(enemyBullet);
 
@@ -119,7 +121,7 @@ public static class Scenes
         Obj("Head", 0, 2.75f, enemy.transform, EnemyLayer, "Head").AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.5f);
         Transform shot = Obj("Shot", 0.8f, 2f, enemy.transform).transform;
         Add<SpriteRenderer>(enemy, s => s.sprite = Art("Enemy"));
-        Box(enemy, 1, 2.5f, false, 1.25f);
+        Box(enemy, 1, 2.5f, false, 1.25f).sharedMaterial = character;
         Add<Enemy>(enemy, e =>
         {
             e.health = 50; e.detectionRange = 15; e.damage = 10; e.shot = shot; e.bulletPrefab = enemyBullet;
@@ -131,7 +133,7 @@ public static class Scenes
         });
         Add<AudioSource>(enemy); Add<AudioSource>(enemy);
         Add<Rigidbody2D>(enemy, r => { r.gravityScale = 3; r.drag = 2; });
-        Add<HealthBar>(enemy, h => { h.healthPrefab = health; h.offset = new Vector3(0, 3.3f); });
+        Add<HealthBar>(enemy, h => { h.healthPrefab = health; h.offset = new Vector3(0, 3.3f); h.healthDisplay = 50 * 0.01f; });
         Add<Animator>(enemy).Bind("Speed", "FootStep", 0.4f);
         enemies = new List<GameObject> { Engine.Prefab(enemy) };
 
@@ -161,7 +163,7 @@ public static class Scenes
         Obj("Head", 0, 4.4f, boss.transform, EnemyLayer, "Head").AddComponent<BoxCollider2D>().size = new Vector2(1, 0.8f);
         Transform bossShot = Obj("Shot", 1.2f, 3, boss.transform).transform, bossLaser = Obj("Laser", 0, 4, boss.transform).transform;
         Add<SpriteRenderer>(boss, s => s.sprite = Art("Boss"));
-        Box(boss, 2, 4, false, 2);
+        Box(boss, 2, 4, false, 2).sharedMaterial = character;
         Add<Boss>(boss, b =>
         {
             b.health = 100; b.speed = 3; b.detectionRange = 20; b.damage = 5; b.shot = bossShot; b.laser = bossLaser;
@@ -175,18 +177,20 @@ public static class Scenes
         });
         Add<AudioSource>(boss);
         Add<Rigidbody2D>(boss, r => { r.gravityScale = 3; r.drag = 2; r.mass = 2; });
-        Add<HealthBar>(boss, h => { h.healthPrefab = health; h.offset = new Vector3(0, 5.5f); h.sizeMultiplier = 2; });
+        Add<HealthBar>(boss, h => { h.healthPrefab = health; h.offset = new Vector3(0, 5.5f); h.sizeMultiplier = 2; h.healthDisplay = 100 * 0.01f; });
         bosses = new List<GameObject> { Engine.Prefab(boss) };
 
-        GameObject barrel = Prefab("Barrel", EnemyLayer, "Destroyable"), crateBox = Prefab("Wooden Box", EnemyLayer, "Destroyable"), healer = Prefab("Boss Healer", EnemyLayer, "BossHealer");
+        GameObject barrel = Prefab("Barrel", EnemyLayer, "Destroyable"), crateBox = Prefab("Wooden Box", EnemyLayer, "Destroyable"), healer = Prefab("Boss Healer", EnemyLayer);
         Add<SpriteRenderer>(barrel, s => s.sprite = Art("Barrel")); Add<SpriteRenderer>(crateBox, s => s.sprite = Art("Box")); Add<SpriteRenderer>(healer, s => s.sprite = Art("Healer"));
-        Box(barrel, 1, 1.5f, true, 0.75f); Box(crateBox, 1, 1, true, 0.5f); Box(healer, 6, 6, true, 1);
+        Box(barrel, 1, 1.5f, true, 0.75f); Box(crateBox, 1, 1, true, 0.5f); Box(healer, 1, 2, true, 1);
+        GameObject reach = Obj("Healer Reach", 0, 0, healer.transform, IgnoreRaycast, "BossHealer");
+        Box(reach, 6, 6, true, 1);
         Destroyable explosive = Add<Destroyable>(barrel, d => { d.health = 20; d.explosive = true; d.id = 0; d.instantiatePrefab = explosion; d.layerMask = (1 << PlayerLayer) | (1 << EnemyLayer) | 1; });
         explosive.onDestroy.AddPersistentListener(explosive, "Explode");
         Add<Destroyable>(crateBox, d => { d.health = 30; d.id = 1; });
         Add<Destroyable>(healer, d => { d.health = 40; d.id = 2; });
-        Add<BossHealer>(healer, h => { h.amount = 2; h.laser = Add<LineRenderer>(healer); });
-        foreach (GameObject d in new[] { barrel, crateBox, healer }) d.GetComponent<HealthBar>().healthPrefab = health;
+        Add<BossHealer>(reach, h => { h.amount = 2; h.laser = Add<LineRenderer>(healer); });
+        foreach (GameObject d in new[] { barrel, crateBox, healer }) (d.GetComponent<HealthBar>().healthPrefab, d.GetComponent<HealthBar>().healthDisplay) = (health, d.GetComponent<Destroyable>().health * 0.01f);
         destroyables = new List<GameObject> { Engine.Prefab(barrel), Engine.Prefab(crateBox), Engine.Prefab(healer) };
 
         throwables = new[] { ("Crate", 1f, false), ("Heavy Crate", 3f, true) }.Select((t, id) =>
@@ -269,7 +273,7 @@ public static class Scenes
         Add<Image>(Obj("Picture", 0, 0, note.transform));
         GameGuiManager gui = Add<GameGuiManager>(canvas, g =>
         {
-            g.health = Add<Image>(Obj("Health", 0, 0, healthPanel.transform));
+            g.health = Add<Image>(Obj("Health", 0, 0, healthPanel.transform), i => i.color = Color.green);
             g.ammoText = Text("Ammo", ammoPanel.transform); g.ammoInClipText = Text("Clip", ammoPanel.transform);
             g.keysText = Text("Keys", keysPanel.transform); g.specialKeysText = Text("Special Keys", keysPanel.transform);
             g.repText = Text("Reputation", keysPanel.transform);
@@ -308,7 +312,7 @@ public static class Scenes
         List<GameObject> holders = new[] { "Candle", "Gun", "Medkit", "Bat" }.Select(n => Obj(n, 0.6f, 0, arms.transform)).ToList();
         foreach (GameObject h in holders) { Add<SpriteRenderer>(h, s => s.sprite = Art(h.name)); h.SetActive(false); }
         Add<SpriteRenderer>(player, s => s.sprite = Art("Player"));
-        Box(player, 1, 2.5f, false, 1.25f);
+        Box(player, 1, 2.5f, false, 1.25f).sharedMaterial = character;
         Add<Rigidbody2D>(player, r => r.gravityScale = 3);
         Add<Animator>(player).Bind("Speed", "FootStep", 0.35f);
         List<AudioSource> sources = Enumerable.Range(0, 3).Select(i => player.AddComponent<AudioSource>()).ToList();
@@ -384,7 +388,7 @@ public static class Scenes
         Box(area, 8, 6, true, 3);
         Add<SoundArea>(area, s => { s.clipIndex = 1; s.snapshot = new AudioMixerSnapshot { name = "Cave", audioMixer = mixer }; });
 
-        Place(throwables[0], 46, 0.5f); Place(throwables[1], 49, 0.5f);
+        Place(throwables[0], 46, 0.5f); Place(throwables[1], 50, 0.5f);
         Place(destroyables[0], 53, 0); Place(destroyables[1], 55, 0);
         Door("Locked Door", 58, true, false, false, true);
         Door("Special Door", 61, true, true, false, true);
@@ -401,10 +405,10 @@ public static class Scenes
         Add<BossOld>(old, b =>
         {
             b.laser = Obj("Laser", 0, 0, old.transform); b.laserBeamPrefab = beam; b.speed = 0.5f; b.detectionRange = 12;
-            b.layerMask = (1 << PlayerLayer) | (1 << Ground); b.damage = 1; b.health = 200; b.destroyPrefab = pieces;
+            b.layerMask = (1 << PlayerLayer) | (1 << Ground); b.damage = 2; b.health = 200; b.destroyPrefab = pieces;
             b.attacks = Enumerable.Range(0, 3).Select(id => new AttackOld { type = 0, id = id, damage = 1, spread = id == 0 ? 5 : 3, delay = 1, amount = 1 }).ToList();
         });
-        old.GetComponent<HealthBar>().healthPrefab = health;
+        (old.GetComponent<HealthBar>().healthPrefab, old.GetComponent<HealthBar>().healthDisplay) = (health, 200 * 0.005f);
 
         GameObject cart = Body("Cart", 2, 1, 5);
         Add<ObjectPos>(cart, o => o.id = 1);

@@ -118,6 +118,7 @@ namespace UnityEngine
     {
         public string parameter, method;
         public float length;
+        public bool deactivates;
     }
 
     public class Animator : Behaviour
@@ -129,6 +130,8 @@ namespace UnityEngine
         public Dictionary<string, object> parameters => values;
 
         public void Bind(string parameter, string method, float length = 0) => clipCalls.Add(new ClipCall { parameter = parameter, method = method, length = length });
+        // A clip that keys its object's active flag off, as a die clip does.
+        public void BindDeactivate(string parameter) => clipCalls.Add(new ClipCall { parameter = parameter, deactivates = true });
 
         public void SetBool(string name, bool value)
         {
@@ -146,7 +149,8 @@ namespace UnityEngine
         void Play(string parameter)
         {
             foreach (ClipCall c in clipCalls.Where(c => c.parameter == parameter).ToList())
-                foreach (MonoBehaviour m in GetComponents<MonoBehaviour>()) Engine.Send(m, c.method);
+                if (c.deactivates) gameObject.SetActive(false);
+                else foreach (MonoBehaviour m in GetComponents<MonoBehaviour>()) Engine.Send(m, c.method);
         }
 
         void Update()

@@ -230,7 +230,7 @@ namespace UnityEngine
         }
 
         // Sends a message to every live script of every object (OnLevelWasLoaded, OnApplicationQuit).
-        internal static void SendAll(string message, params object[] args)
+        public static void SendAll(string message, params object[] args)
         {
             foreach (GameObject o in objects.ToList())
                 if (!o.prefab && o.activeInHierarchy) foreach (Component c in o.components.ToList()) if (!c.destroyed) Send(c, message, args);
@@ -261,7 +261,7 @@ namespace UnityEngine
             return methods[(type, name)] = m;
         }
 
-        static void Report(Exception e) => Console.WriteLine($"[{Time.time:0.00}] Exception: {e.GetType().Name}: {e.Message}{Environment.NewLine}{e.StackTrace}");
+        public static void Report(Exception e) => Console.WriteLine($"[{Time.time:0.00}] Exception: {e.GetType().Name}: {e.Message}{Environment.NewLine}{e.StackTrace}");
     }
 
     public class YieldInstruction { }

@@ -12,6 +12,14 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
+        public PhysicsMaterial2D sharedMaterial;
+
+        // The exits of a collider come as it is disabled (Physics2D.callbacksOnDisable).
+        public override bool enabled
+        {
+            get => base.enabled;
+            set { base.enabled = value; if (!value) Physics2D.Exit(this); }
+        }
 
         public Rigidbody2D attachedRigidbody
         {
@@ -37,6 +45,12 @@ namespace UnityEngine
             Vector2 half = new Vector2(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y)) / 2;
             return (center - half, center + half);
         }
+    }
+
+    // Friction 0.4 unless a material says otherwise, as Unity's default; two colliders' frictions mix as sqrt(a * b).
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = 0.4f;
     }
 
     public class Rigidbody2D : Component
@@ -100,6 +114,7 @@ namespace UnityEngine
                 v = v / (1 + rb.drag * dt);
                 rb.transform.rotation = rb.transform.rotation * Quaternion.Euler(0, 0, rb.angularVelocity * dt);
                 List<Collider2D> own = rb.GetComponents<Collider2D>().Where(c => c.enabled && !c.isTrigger).ToList();
+                float friction = 0;
                 for (int axis = 0; axis < 2; axis++)
                 {
                     float move = (axis == 0 ? v.x : v.y) * dt;
@@ -124,13 +139,28 @@ namespace UnityEngine
                                 Message(other, "OnCollisionEnter2D", new Collision2D { collider = mine, relativeVelocity = v });
                             }
                             if (axis == 0) v.x = 0; else v.y = 0;
+                            if (axis == 1 && push > 0) friction = Mathf.Max(friction, Mathf.Sqrt(Friction(mine) * Friction(other)));
                         }
                 }
+                // Resting on solid ground, a body slows by friction x its weight.
+                v.x = Mathf.MoveTowards(v.x, 0, friction * -gravity.y * rb.gravityScale * dt);
                 rb.velocity = v;
             }
             foreach (var key in contacts) if (!touching.Contains(key) && key.Item1.enabled && key.Item2.enabled && Overlap(key.Item1.Bounds(), key.Item2.Bounds(), -Skin)) touching.Add(key);
             contacts = touching;
             Triggers();
+        }
+
+        static float Friction(Collider2D c) => c.sharedMaterial is null ? 0.4f : c.sharedMaterial.friction;
+
+        internal static void Exit(Collider2D c)
+        {
+            foreach (var (a, b) in triggers.Where(p => ReferenceEquals(p.Item1, c) || ReferenceEquals(p.Item2, c)).ToList())
+            {
+                triggers.Remove((a, b));
+                Message(a, "OnTriggerExit2D", b);
+                Message(b, "OnTriggerExit2D", a);
+            }
         }
 
         // Trigger messages for pairs of colliders that start or stop overlapping (or are disabled or destroyed).

@@ -105,7 +105,7 @@ public class EnemyTests : GameTest
         Transform laser = Find("Old Boss").transform.GetChild(0);
         Do("wait 0.1");
         Assert.InRange(laser.rotation.eulerAngles.z, 180, 270);
-        string output = Do("wait 20");
+        string output = Do("wait 12");
         Assert.True(Find("Old Boss").transform.position.x < 124);
         foreach (int pattern in new[] { 0, 1, 2 }) Assert.Contains("Boss performed attack #0, " + pattern, output);
         Assert.True(Game.health < 100);

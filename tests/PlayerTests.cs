@@ -102,7 +102,7 @@ public class PlayerTests : GameTest
         GameObject bullet = Object.Instantiate(Get<Enemy>("Enemy").bulletPrefab, new Vector3(34, 1.5f), Quaternion.identity);
         Do("wait 0.1");
         Do(MouseAt(34, 1.5f) + "\nwait 0.3\npress Fire1");
-        Assert.True(bullet.GetComponent<Animator>().GetBool("Die"));
+        Assert.False(bullet.activeSelf);
         Find("Player").transform.position = new Vector3(55, 0);
         Do("wait 0.5");
         Do(MouseAt(60, 1.5f) + "\nwait 0.3");
@@ -172,8 +172,8 @@ public class PlayerTests : GameTest
         Game.hasBat = true;
         GameObject bullet = Object.Instantiate(Get<Enemy>("Enemy").bulletPrefab, new Vector3(31, 1), Quaternion.identity);
         Do("press 4\nwait 0.6\npress Fire1\nwait 0.1");
-        Assert.True(bullet.GetComponent<Animator>().GetBool("Die"));
         Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.y > 10);
+        Assert.False(bullet.activeSelf);
         Object.Instantiate(Get<Boss>("Boss").deadBossPrefab, new Vector3(31.5f, 0), Quaternion.identity);
         Do("wait 0.6\npress Fire1\nwait 0.1");
         Assert.Equal(1, Game.bossesKilled);
@@ -189,7 +189,7 @@ public class PlayerTests : GameTest
         Game.keys = 1;
         Do("wait 0.5\npress Use\nwait 0.1");
         Door door = Get<Door>("Locked Door");
-        Assert.Equal((true, 0, false), (door.open, Game.keys, door.GetComponents<Collider2D>().Any(c => c.enabled)));
+        Assert.Equal((true, 0, false, "Locked Door Open"), (door.open, Game.keys, door.GetComponents<Collider2D>().Any(c => c.enabled), door.GetComponent<SpriteRenderer>().sprite.name));
         Assert.Contains("\"open\":true", File.ReadAllText(Path.Combine(data, "Save.ken")));
     }
 
@@ -260,8 +260,8 @@ public class PlayerTests : GameTest
     [Fact]
     public void AHeavyThrowableIsHeldAboveTheHeadAndCrawlingDropsIt()
     {
-        StandAt(48);
-        Do("press Use\nwait 0.1");
+        StandAt(44);
+        Do("axis Horizontal 1\nwait 0.75\naxis Horizontal 0\npress Use\nwait 0.1");
         Transform crate = Find("Heavy Crate").transform;
         Assert.Equal(Find("Arms").transform.position.y + 1, crate.position.y, 2);
         Do("hold Crouch\nwait 0.5");
