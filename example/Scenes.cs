@@ -312,7 +312,7 @@ public static class Scenes
         List<GameObject> holders = new[] { "Candle", "Gun", "Medkit", "Bat" }.Select(n => Obj(n, 0.6f, 0, arms.transform)).ToList();
         foreach (GameObject h in holders) { Add<SpriteRenderer>(h, s => s.sprite = Art(h.name)); h.SetActive(false); }
         Add<SpriteRenderer>(player, s => s.sprite = Art("Player"));
-        Box(player, 1, 2.5f, false, 1.25f).sharedMaterial = character;
+        Box(player, 1, 2.5f, false, 1.25f);
         Add<Rigidbody2D>(player, r => r.gravityScale = 3);
         Add<Animator>(player).Bind("Speed", "FootStep", 0.35f);
         List<AudioSource> sources = Enumerable.Range(0, 3).Select(i => player.AddComponent<AudioSource>()).ToList();
