@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityStandardAssets._2D;
@@ -41,6 +42,28 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void AnEnemyBulletHitsNothingOnThePathBehindIt()
+    {
+        StandAt(20);
+        GameObject bullet = Object.Instantiate(First.bulletPrefab, new Vector3(5, 1), Quaternion.identity);
+        bullet.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(15, 0), ForceMode2D.Impulse);
+        bullet.GetComponent<EnemyBullet>().damage = 10;
+        Do("wait 0.3");
+        Find("Player").transform.position = new Vector3(7, 0);
+        Do("wait 0.1");
+        Assert.Equal(100, Game.health);
+    }
+
+    [Fact]
+    public void AnEnemyWithNoMeleeAttackGoesOnWhenClose()
+    {
+        StandAt(20);
+        First.attacks.RemoveAll(a => a.type == Enemy.AttackType.Melee);
+        Find("Player").transform.position = new Vector3(70.5f, 0);
+        DoWithin(10, "wait 1");
+    }
+
+    [Fact]
     public void DamageShowsOnTheBarAndAnEnemyDiesWithItsCollidersOff()
     {
         StandAt(40);
@@ -72,6 +95,20 @@ public class EnemyTests : GameTest
         StandAt(97.5f);
         Assert.Contains("Boss Completed Attack Melee", Do("wait 2"));
         Assert.True(Game.health < 100);
+    }
+
+    [Fact]
+    public void ABossWithNoAttackForTheDistanceChasesWithoutOne()
+    {
+        StandAt(88);
+        Boss boss = Get<Boss>("Boss");
+        List<Attack> attacks = boss.attacks;
+        boss.attacks = attacks.FindAll(a => a.type == Boss.AttackType.Melee);
+        Assert.DoesNotContain("Boss Completed Attack", DoWithin(10, "wait 2"));
+        Assert.True(boss.transform.position.x < 99);
+        boss.attacks = attacks.FindAll(a => a.type != Boss.AttackType.Melee);
+        Find("Player").transform.position = boss.transform.position - new Vector3(2.5f, 0);
+        Assert.DoesNotContain("Boss Completed Attack", DoWithin(10, "wait 1"));
     }
 
     [Fact]
@@ -109,6 +146,19 @@ public class EnemyTests : GameTest
         Assert.True(Find("Old Boss").transform.position.x < 124);
         foreach (int pattern in new[] { 0, 1, 2 }) Assert.Contains("Boss performed attack #0, " + pattern, output);
         Assert.True(Game.health < 100);
+    }
+
+    [Fact]
+    public void TheOldBossEndsItsCirclingPatternsWhenTheirSpreadIsLeftAtZero()
+    {
+        StandAt(20);
+        BossOld old = Get<BossOld>("Old Boss");
+        foreach (int pattern in new[] { 2, 1 })
+        {
+            old.attacks = new List<AttackOld> { new AttackOld { type = 0, id = pattern, damage = 1, delay = 1 } };
+            Find("Player").transform.position = new Vector3(116, 0);
+            Assert.Contains("Boss performed attack #0, " + pattern, DoWithin(20, "wait 5"));
+        }
     }
 
     [Fact]

@@ -18,6 +18,14 @@ public abstract class GameTest : IDisposable
     // Runs more commands in the game that is running.
     protected static string Do(string commands) => Capture(() => { foreach (string line in commands.Split('\n')) Program.Execute(line.Trim()); });
 
+    // Runs more commands, and fails (rather than hangs) when they do not end within the seconds given.
+    protected static string DoWithin(int seconds, string commands)
+    {
+        var run = System.Threading.Tasks.Task.Run(() => Do(commands));
+        Assert.True(run.Wait(TimeSpan.FromSeconds(seconds)), "The game hung");
+        return run.Result;
+    }
+
     static string Capture(Action action)
     {
         var output = new StringWriter();

@@ -115,7 +115,7 @@ public class Boss : MonoBehaviour {
                 Vector2 vel = rb.velocity;
 
                 if (Vector2.Distance(transform.position, GameManager.control.player.transform.position) > 3f) {
-                    if (attackDelay < Time.time) {
+                    if (attackDelay < Time.time && attacks.Exists(a => a.type != AttackType.Melee)) {
                         Attack attack = attacks[Random.Range(0, attacks.Count)];
 
                         while (attack.type == AttackType.Melee) {
@@ -132,7 +132,7 @@ public class Boss : MonoBehaviour {
                     vel.x = transform.localScale.x * -speed * speedMult;
 
                 } else {
-                    if (attackDelay < Time.time) {
+                    if (attackDelay < Time.time && attacks.Exists(a => a.type == AttackType.Melee)) {
                         Attack attack = attacks[Random.Range(0, attacks.Count)];
 
                         while (attack.type != AttackType.Melee) {

@@ -97,7 +97,7 @@ public class Enemy : MonoBehaviour
                     targetVelocity.y = transform.localScale.y * -speed.y * speedMult;
                 } else
                 {
-                    if(attackDelay < Time.time)
+                    if(attackDelay < Time.time && attacks.Exists(a => a.type == AttackType.Melee))
                     {
                         EnemyAttack randAttack = attacks[UnityEngine.Random.Range(0,attacks.Count)];
                         while(randAttack.type != AttackType.Melee)

@@ -39,6 +39,7 @@ public class EnemyBullet : MonoBehaviour
 			
         }
 		Debug.DrawLine(transform.position, transform.position + transform.rotation * Vector2.right * 0.5f);
+		lastPos = transform.position;
 	}
 
 	public void Die()

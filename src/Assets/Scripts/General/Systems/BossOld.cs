@@ -84,6 +84,7 @@ public class BossOld : MonoBehaviour
     IEnumerator Fire()
     {
         AttackOld attack = attacks[Random.Range(0, attacks.Count)];
+        float step = attack.spread > 0 ? attack.spread : 1;
         if (attack.type == 0)
         {
             if (attack.id == 0)
@@ -122,7 +123,7 @@ public class BossOld : MonoBehaviour
             }
             else if (attack.id == 1)
             {
-                for (float f = 0; f < 360 * attack.amount; f += 12 * attack.spread)
+                for (float f = 0; f < 360 * attack.amount; f += 12 * step)
                 {
                     Quaternion rotation = laser.transform.rotation;
                     RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, rotation * Vector2.right, Mathf.Infinity, layerMask);
@@ -157,9 +158,9 @@ public class BossOld : MonoBehaviour
             }
             else if (attack.id == 2)
             {
-                for (float f = 0; f < 360 * attack.amount; f += 12 * attack.spread)
+                for (float f = 0; f < 360 * attack.amount; f += 12 * step)
                 {
-                    for (float g = 0; g < 360; g += 90 * attack.spread)
+                    for (float g = 0; g < 360; g += 90 * step)
                     {
                         Quaternion rotation = laser.transform.rotation;
                         RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, rotation * Vector2.right, Mathf.Infinity, layerMask);
