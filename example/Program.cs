@@ -31,25 +31,29 @@ public static class Program
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string command = words.Length > 0 ? words[0] : "", name = words.Length > 1 ? string.Join(' ', words.Skip(1)) : null;
         float Number(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
-        switch (command)
+        try
         {
-            case "": Engine.Frame(); break;
-            case "click":
-                string value = words.Length > 2 ? words[^1] : null;
-                string button = value != null && Scenes.clicks.ContainsKey(words[1]) ? words[1] : name;
-                if (Scenes.clicks.TryGetValue(button, out var click) && click.owner.activeInHierarchy)
-                    try { click.act(value); } catch (Exception e) { Engine.Report(e); }
-                else Console.WriteLine("No button '" + button + "' here");
-                break;
-            case "press": Input.Press(name); Engine.Frame(); break;
-            case "hold": Input.Hold(name); break;
-            case "release": Input.Release(name); break;
-            case "axis": Input.SetAxis(words[1], Number(2)); break;
-            case "mouse": Input.mousePosition = new Vector3(Number(1), Number(2)); break;
-            case "wait": for (float t = 0; t < Number(1) - 0.001f && !Engine.quit; t += Time.fixedDeltaTime) Engine.Frame(); break;
-            case "show": Show(name); break;
-            default: Console.WriteLine("Unknown command: " + line); break;
+            switch (command)
+            {
+                case "": Engine.Frame(); break;
+                case "click":
+                    string value = words.Length > 2 ? words[^1] : null;
+                    string button = value != null && Scenes.clicks.ContainsKey(words[1]) ? words[1] : name;
+                    if (Scenes.clicks.TryGetValue(button ?? "", out var click) && click.owner.activeInHierarchy)
+                        try { click.act(value); } catch (Exception e) { Engine.Report(e); }
+                    else Console.WriteLine("No button '" + button + "' here");
+                    break;
+                case "press": Input.Press(name); Engine.Frame(); break;
+                case "hold": Input.Hold(name); break;
+                case "release": Input.Release(name); break;
+                case "axis": Input.SetAxis(words[1], Number(2)); break;
+                case "mouse": Input.mousePosition = new Vector3(Number(1), Number(2)); break;
+                case "wait": for (float t = 0; t < Number(1) - 0.001f && !Engine.quit; t += Time.fixedDeltaTime) Engine.Frame(); break;
+                case "show": Show(name); break;
+                default: Console.WriteLine("Unknown command: " + line); break;
+            }
         }
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("Missing or bad number in: " + line); }
     }
 
     static void Show(string name)

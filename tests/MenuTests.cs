@@ -26,6 +26,15 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ACommandWithoutItsNameOrNumberIsToldAndTheGameGoesOn()
+    {
+        string output = Run("click\naxis Horizontal\nwait x\nmouse 3\nclick New\nwait 0.5");
+        Assert.Contains("No button '' here", output);
+        Assert.Equal(3, output.Split("Missing or bad number in:").Length - 1);
+        Assert.Equal("LEVEL 1", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void SaveWritesPlayerAndSceneAndLeavesTakenItemsOut()
     {
         Run("click New\nwait 0.5\naxis Horizontal 1\nwait 0.35\naxis Horizontal 0\npress Use\npress Cancel\nclick Save\npress Cancel\nclick Save");
