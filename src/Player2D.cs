@@ -138,7 +138,7 @@ public class Player2D : MonoBehaviour {
 
                 // Arm rotation
                 float angleRad = Mathf.Atan2((Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1))).y - transform.position.y - aimOffsetY, Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1)).x - transform.position.x);
-                float angle = (180 / Mathf.PI) * angleRad;
+                float angle = Mathf.Rad2Deg * angleRad;
                 if (!thrower.heavy) {
                     arms.transform.rotation = Quaternion.Euler(0, 0, angle);
                     thrower.transform.rotation = Quaternion.Euler(0, 0, angle);
@@ -199,7 +199,7 @@ public class Player2D : MonoBehaviour {
             // Arm rotation
             Debug.DrawLine(arms.transform.position, (Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1))));
             float angleRad = Mathf.Atan2((Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1))).y - arms.transform.position.y - aimOffsetY, Camera.main.transform.GetChild(0).GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Input.mousePosition.x * mouseMultiplier, Input.mousePosition.y * mouseMultiplier, 1)).x - transform.position.x);
-            float angle = (180 / Mathf.PI) * angleRad;
+            float angle = Mathf.Rad2Deg * angleRad;
             arms.transform.rotation = Quaternion.Lerp(lastRot, Quaternion.Euler(0, 0, angle), 0.2f);
             lastRot = arms.transform.rotation;
             Vector3 scale = arms.transform.localScale;

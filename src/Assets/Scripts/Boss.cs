@@ -200,17 +200,17 @@ public class Boss : MonoBehaviour {
                     hit.collider.GetComponent<Destroyable>().Damage(damage * attack.damage);
                 }
 
-                GameObject lav = Instantiate(laserPrefab, laser.transform.position, laser.transform.rotation);
+                GameObject laserBeam = Instantiate(laserPrefab, laser.transform.position, laser.transform.rotation);
 
-                lav.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
+                laserBeam.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
 
-                lav.GetComponent<LineRenderer>().SetPosition(1, hit.point);
+                laserBeam.GetComponent<LineRenderer>().SetPosition(1, hit.point);
             } else {
-                GameObject lav = Instantiate(laserPrefab, laser.transform.position, laser.transform.rotation);
+                GameObject laserBeam = Instantiate(laserPrefab, laser.transform.position, laser.transform.rotation);
 
-                lav.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
+                laserBeam.GetComponent<LineRenderer>().SetPosition(0, laser.transform.position);
 
-                lav.GetComponent<LineRenderer>().SetPosition(1, laser.transform.position + rot * Vector2.right * 10f);
+                laserBeam.GetComponent<LineRenderer>().SetPosition(1, laser.transform.position + rot * Vector2.right * 10f);
             }
         } else if (attack.type == AttackType.Projectile) {
             anim.SetTrigger("Launch");

@@ -161,7 +161,7 @@ public class Enemy : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 			GameObject shotRef = Instantiate(bulletPrefab, shot.position, Quaternion.identity);
 			float AngleRad = Mathf.Atan2(GameManager.control.player.transform.position.y - shot.transform.position.y, GameManager.control.player.transform.position.x - shot.transform.position.x);
-			float angle = (180 / Mathf.PI) * AngleRad;
+			float angle = Mathf.Rad2Deg * AngleRad;
 			shotRef.transform.rotation = Quaternion.Euler(0, 0, angle);
 			shotRef.GetComponent<Rigidbody2D>().AddRelativeForce(new Vector2(attack.speed, 0), ForceMode2D.Impulse);
 			shotRef.GetComponent<EnemyBullet>().damage = damage * attack.damage;
@@ -187,7 +187,7 @@ public class Enemy : MonoBehaviour
 		}
 		else
 		{
-			GetComponent<HealthBar>().healthDisplay = (float)health * 0.01f;
+			GetComponent<HealthBar>().healthDisplay = health * 0.01f;
 		}
 	}
 

@@ -413,9 +413,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Saved Player Data");
 
         //Time to start converting this garbage into a usable file
-        SaveData data = new SaveData();
-        data = saveData;
-        File.WriteAllText(Application.persistentDataPath + "/Save.ken", JsonUtility.ToJson(data));
+        File.WriteAllText(Application.persistentDataPath + "/Save.ken", JsonUtility.ToJson(saveData));
         Debug.Log("Finished Saving Data");
     }
 

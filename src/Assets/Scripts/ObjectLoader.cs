@@ -85,14 +85,14 @@ public class ObjectLoader : MonoBehaviour
 
             firstLoop = false;
 
-            GameObject objectObject = transform.GetChild(data.index).gameObject;
-            objectObject.GetComponent<BlastDoor>().open = data.open;
+            GameObject blastDoorObject = transform.GetChild(data.index).gameObject;
+            blastDoorObject.GetComponent<BlastDoor>().open = data.open;
 
-            if (objectObject.GetComponent<BlastDoor>().open)
+            if (blastDoorObject.GetComponent<BlastDoor>().open)
             {
-                Vector2 newScale = objectObject.GetComponent<SpriteRenderer>().size;
-                newScale.y = objectObject.GetComponent<BlastDoor>().open ? objectObject.GetComponent<BlastDoor>().retractedLength : objectObject.GetComponent<BlastDoor>().extendedLength;
-                objectObject.GetComponent<SpriteRenderer>().size = newScale;
+                Vector2 newScale = blastDoorObject.GetComponent<SpriteRenderer>().size;
+                newScale.y = blastDoorObject.GetComponent<BlastDoor>().open ? blastDoorObject.GetComponent<BlastDoor>().retractedLength : blastDoorObject.GetComponent<BlastDoor>().extendedLength;
+                blastDoorObject.GetComponent<SpriteRenderer>().size = newScale;
             }
 
             

@@ -58,7 +58,7 @@ public class BossOld : MonoBehaviour
         {
             //Make Laser face Player
             float AngleRad = Mathf.Atan2(target.transform.position.y - laser.transform.position.y, target.transform.position.x - laser.transform.position.x);
-            float AngleDeg = (180 / Mathf.PI) * AngleRad;
+            float AngleDeg = Mathf.Rad2Deg * AngleRad;
             laser.transform.rotation = Quaternion.Euler(0, 0, AngleDeg);
         }
         //------------------------------------------------------
