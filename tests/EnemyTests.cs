@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityStandardAssets._2D;
 using Xunit;
 
-// Jobs 22-26: enemies, bosses, the dead boss's dialog, destroyables.
+// Enemies, bosses, the dead boss's dialog, destroyables.
 public class EnemyTests : GameTest
 {
     static Enemy First => Get<Enemy>("Enemy");

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1-9: menus, saving, continuing, settings, pause, next level, death, music.
+// Menus, saving, continuing, settings, pause, next level, death, music.
 public class MenuTests : GameTest
 {
     string SaveFile => File.ReadAllText(Path.Combine(data, "Save.ken"));

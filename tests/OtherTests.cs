@@ -4,7 +4,7 @@ using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 27-32: HUD, health bars, mouse position, tiled texture, demo wheel, material factory.
+// The HUD, health bars, mouse position, tiled texture, demo wheel, material factory.
 public class OtherTests : GameTest
 {
     static string Text(string name) => Get<TMPro.TextMeshProUGUI>(name).text;

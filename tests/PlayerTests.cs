@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 10-21: the player.
+// The player.
 public class PlayerTests : GameTest
 {
     static AudioSource Source(int i) => Find("Player").GetComponents<AudioSource>()[i];
